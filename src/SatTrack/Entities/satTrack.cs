@@ -1,0 +1,273 @@
+using System;
+using BackgroundControl.SatTrack.Algorithm.OrbitModel.Core;
+using BackgroundControl.SatTrack.Algorithm.OrbitModel.Orbit;
+using BackgroundControl.Workflow;
+using ESRI.ArcGIS.Geometry;
+using System.Reflection;
+
+namespace BackgroundControl.SatTrack.Entities
+{
+    /// <summary>
+    /// 卫星轨道状态，包括初始轨道，实时位置等
+    /// </summary>
+    public class satTrack
+    {
+        string satID;
+        satOrbitScale curScale;
+
+        /// <summary>
+        /// 获取和设置当前比列尺
+        /// </summary>
+        public satOrbitScale CurScale
+        {
+            get { return curScale; }
+            set { curScale = value; }
+        }
+
+        /// <summary>
+        /// 卫星轨道
+        /// </summary>
+        Orbit orbit;
+
+        /// <summary>
+        /// 获取或设置卫星轨道
+        /// </summary>
+        public Orbit Orbit
+        {
+            get { return orbit; }
+            set { orbit = value; }
+        }
+
+        /// <summary>
+        /// Sentinel meaning "not yet set"; the first GetPosition call fixes the whole-period count,
+        /// and every later call measures tt from that same period boundary, even across overloads.
+        /// </summary>
+        int periodCount = -9999;
+
+        /// <summary>
+        /// 卫星追踪对象构造函数
+        /// </summary>
+        /// <param name="satID">卫星编号</param>
+        /// <param name="orbit">卫星轨道</param>
+        public satTrack(string satID, Orbit orbit)
+        {
+            this.satID = satID;
+            this.curScale = constPool.iniScale;
+            this.orbit = orbit;
+        }
+
+        /// <summary>
+        /// 计算卫星当前位置
+        /// </summary>
+        /// <param name="curTime">当前时间</param>
+        /// <returns>卫星当前位置</returns>
+        public IPoint GetPosition(DateTime curTime, MapProjCoorSysmMode mapPCS=MapProjCoorSysmMode.GCS_WGS1984)
+        {
+            TimeSpan timeSpan = orbit.TPlusEpoch(curTime);
+            if (periodCount==-9999)
+            {
+                periodCount=(int)(timeSpan.TotalSeconds/orbit.Period.TotalSeconds);
+            }
+            // Seconds since the start of the period fixed on the first call. Example: with a 6000
+            // s period and 15000 s since epoch on that first call, periodCount is 2 and tt is 3000
+            // s; a later call at 21000 s gives tt 9000 s, because periodCount is not recomputed.
+            double tt=timeSpan.TotalSeconds-periodCount* orbit.Period.TotalSeconds;
+            IPoint point = new PointClass();
+            var xyz=orbit.GetPosition(curTime);
+            var dms = xyz.ToGeo();
+            // Earth rotation rate of 7.292e-05 rad/s, converted to degrees, is added to the
+            // absolute longitude. At tt = 3000 s that adds about 12.5 degrees.
+            double x = Math.Abs(Globals.Rad2Deg(dms.Longitude))+ Globals.Rad2Deg(7.292e-05)*tt;
+            double y = Math.Abs(Globals.Rad2Deg(dms.Latitude));
+            // The altitude is scaled by 1000 and stored in M rather than Z.
+            double z = dms.Altitude*1000;
+            // Only one 360 wrap is applied, so the shifted value stays in range only while the
+            // offset is under 180 degrees.
+            if (x >= 180)
+                x -= 360;
+            // Signs are restored after the wrap, from the sign of the unshifted latitude and
+            // longitude.
+            if (dms.Latitude < 0)
+                y = -y;
+            if (dms.Longitude < 0)
+                x = -x;
+
+            point.X = x;
+            point.Y = y;
+            point.M = z;
+            return point;
+        }
+
+        public IPoint GetPosition(DateTime curTime, 
+            ISpatialReference SR1,
+            ISpatialReference SR2,
+            MapProjCoorSysmMode mapPCS = MapProjCoorSysmMode.WGS1984_web_Mercator_Auxiliary_Sphere)
+        {
+            TimeSpan timeSpan = orbit.TPlusEpoch(curTime);
+            if (periodCount == -9999)
+            {
+                periodCount = (int)(timeSpan.TotalSeconds / orbit.Period.TotalSeconds);
+            }
+            double tt = timeSpan.TotalSeconds - periodCount * orbit.Period.TotalSeconds;
+            IPoint point = new PointClass();
+            var xyz = orbit.GetPosition(curTime);
+            var dms = xyz.ToGeo();
+            double x = Math.Abs(Globals.Rad2Deg(dms.Longitude))+ Globals.Rad2Deg(7.292e-05) * tt;
+            double y = Math.Abs(Globals.Rad2Deg(dms.Latitude));
+            double z = dms.Altitude*1000;
+            if (x >= 180)
+                x -= 360;
+            if (dms.Latitude < 0)
+                y = -y;
+            if (dms.Longitude < 0)
+                x = -x;
+
+            // The point takes SR1's spatial reference before the coordinates are written, so SR2
+            // projects from SR1.
+            point.Project(SR1);
+            point.X = x;
+            point.Y = y;
+            point.M = z;
+            point.Project(SR2);
+            return point;
+        }
+
+        /// <summary>
+        /// 计算卫星当前位置
+        /// </summary>
+        /// <param name="curTime">当前时间(与卫星TLE起算时刻的时间差)</param>
+        /// <returns>卫星当前位置</returns>
+        public IPoint GetPosition(TimeSpan curTime)
+        {
+            // Unlike the DateTime overloads, curTime here is already the offset from the
+            // element-set epoch.
+            if (periodCount == -9999)
+            {
+                periodCount = (int)(curTime.TotalSeconds / orbit.Period.TotalSeconds);
+            }
+            double tt = curTime.TotalSeconds - periodCount * orbit.Period.TotalSeconds;
+
+            IPoint point = new PointClass();
+            // This orbit call takes minutes since epoch.
+            var xyz = orbit.GetPosition(curTime.TotalSeconds/60);
+            var dms = xyz.ToGeo();
+            double x = Math.Abs(Globals.Rad2Deg(dms.Longitude)) + Globals.Rad2Deg(7.292e-05) * tt;
+            double y = Math.Abs(Globals.Rad2Deg(dms.Latitude));
+            double z = dms.Altitude * 1000;
+            if (x >= 180)
+                x -= 360;
+            if (dms.Latitude < 0)
+                y = -y;
+            if (dms.Longitude < 0)
+                x = -x;
+
+            point.X = x;
+            point.Y = y;
+            point.M = z;
+            return point;
+        }
+
+        /// <summary>
+        /// 计算从一个起始时间开始，卫星轨道线
+        /// </summary>
+        /// <param name="startTime">开始时间</param>
+        /// <param name="mapPCS">地图投影系统，默认为WGS1984_web_Mercator_Auxiliary_Sphere</param>
+        /// <returns>返回轨道Polyline</returns>
+        public IGeometryCollection GetTrackLine(DateTime startTime,
+            ISpatialReference SR1,
+            ISpatialReference SR2,
+            MapProjCoorSysmMode mapPCS =MapProjCoorSysmMode.WGS1984_web_Mercator_Auxiliary_Sphere)
+        {
+            // The track is one polyline whose paths are separate runs of points split at longitude
+            // sign changes.
+            IPolyline polyline= new PolylineClass();
+            IPointCollection ptc = new PathClass();
+            IGeometryCollection gc = polyline as IGeometryCollection;
+
+
+            // The track covers one orbital period, truncated to whole seconds, sampled every 10 s,
+            // plus the start point.
+            int timeSpan = (int)(orbit.Period.TotalSeconds);
+            int generStep = 10;
+            DateTime curtime = startTime;
+
+            IPoint p = GetPosition(curtime, SR1, SR2, mapPCS);
+            ptc.AddPoint(p, Missing.Value, Missing.Value);
+            double vel = 0;
+            bool jump = false;
+            for (int i = 0; i < (timeSpan); i+= generStep)
+            {
+
+                curtime += new TimeSpan(0, 0, generStep);
+                p = GetPosition(curtime, SR1, SR2, mapPCS);
+                // A negative product means the sign of X flipped between samples. That closes the
+                // current path and starts a new one, so no segment is drawn across the map. The
+                // check starts with vel at 0, so the first step never splits. A sign flip near 0
+                // longitude also splits.
+                if (vel * p.X < 0)
+                {
+                    gc.AddGeometry(ptc as IGeometry,Missing.Value,Missing.Value);
+                    ptc = new PathClass();
+                    jump = true;
+                }
+                // Both branches add the point the same way, so a new path begins with the point
+                // that crossed.
+                if (jump)
+                    ptc.AddPoint(p, Missing.Value, Missing.Value);
+                else
+                    ptc.AddPoint(p, Missing.Value, Missing.Value);
+                vel = p.X;
+            }
+            // The last open path is always added, even if it holds a single point.
+            gc.AddGeometry(ptc as IGeometry, Missing.Value, Missing.Value);
+            
+            return gc;
+        }
+
+        /// <summary>
+        /// 计算从一个起始时间开始，卫星轨道线
+        /// </summary>
+        /// <param name="startTime">开始时间</param>
+        /// <returns>返回轨道Polyline</returns>
+        public IGeometryCollection GetTrackLine(DateTime startTime,
+            MapProjCoorSysmMode mapPCS = MapProjCoorSysmMode.GCS_WGS1984
+            )
+        {
+            IPolyline polyline = new PolylineClass();
+            IPointCollection ptc = new PathClass();
+            IGeometryCollection gc = polyline as IGeometryCollection;
+
+
+            int timeSpan = (int)(orbit.Period.TotalSeconds);
+            int generStep = 10;
+            DateTime curtime = startTime;
+
+            IPoint p = GetPosition(curtime,  mapPCS);
+            ptc.AddPoint(p, Missing.Value, Missing.Value);
+            double vel = 0;
+            bool jump = false;
+            for (int i = 0; i < (timeSpan); i += generStep)
+            {
+
+                // Each new DateTime sample is passed to GetPosition, which keeps the shared
+                // periodCount state.
+                curtime += new TimeSpan(0, 0, generStep);
+                p = GetPosition(curtime,  mapPCS);
+                if (vel * p.X < 0)
+                {
+                    gc.AddGeometry(ptc as IGeometry, Missing.Value, Missing.Value);
+                    ptc = new PathClass();
+                    jump = true;
+                }
+                if (jump)
+                    ptc.AddPoint(p, Missing.Value, Missing.Value);
+                else
+                    ptc.AddPoint(p, Missing.Value, Missing.Value);
+                vel = p.X;
+            }
+            gc.AddGeometry(ptc as IGeometry, Missing.Value, Missing.Value);
+
+            return gc;
+        }
+    }
+}

@@ -1,3 +1,4 @@
+using BackgroundControl.Common;
 using BackgroundControl.SatTrack.Entities;
 using BackgroundControl.Workflow;
 using ESRI.ArcGIS.Carto;

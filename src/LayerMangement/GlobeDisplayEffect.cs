@@ -335,11 +335,11 @@ namespace BackgroundControl.LayerMangement
             double rday = (jd + time.Hour / 24.0 - 1.0) % 365.25 - 1;
             // The three tables share 74 entries spaced 5 days apart, so index ni and ni+1 bracket
             // the day and values are interpolated linearly between them.
-            for (int i = 2; i < 74; i++)
+            for (int i = 1; i < 74; i++)
             {
-                // Takes the first index from 2 where rday is at least nday[i]; if none matches,
-                // both the time difference and the declination stay 0.
-                if (rday >= nday[i])
+                // The first entry past the day closes the pair, so nday[ni] <= rday < nday[ni + 1];
+                // if none matches, both the time difference and the declination stay 0.
+                if (rday < nday[i])
                 {
                     int ni = i - 1;
                     //计算平太阳和真太阳的时差

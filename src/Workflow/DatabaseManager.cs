@@ -68,7 +68,7 @@ namespace BackgroundControl.Workflow
         private string GetWebContent(string url)
         {
             string sLine;
-            WebRequest rssWebRequest = WebRequest.Create("http://www.celestrak.com/NORAD/elements/");
+            WebRequest rssWebRequest = WebRequest.Create(url);
 
             WebResponse rssWebResponse = rssWebRequest.GetResponse();
 
@@ -430,16 +430,17 @@ namespace BackgroundControl.Workflow
 
             string webtList;
             string[] tarList;
+            string tleUrl = constPool.GetSettingValue("Database", "TleUrl");
             //获取目录列表
             try
             {
-                webtList = this.GetWebContent("http://www.celestrak.com/NORAD/elements/");
-                // The dot is unescaped, so any character before "txt" matches.
-                MatchCollection tList = Regex.Matches(webtList, @"[\w-]+.txt");
+                webtList = this.GetWebContent(tleUrl);
+                // The dot is escaped, so only names that end in ".txt" match.
+                MatchCollection tList = Regex.Matches(webtList, @"[\w-]+\.txt");
                 tarList = new string[tList.Count];
                 for (int i = 0; i < tarList.Length; i++)
                 {
-                    tarList[i] = "http://www.celestrak.com/NORAD/elements/" + tList[i].ToString();
+                    tarList[i] = tleUrl + tList[i].ToString();
                 }
             }
 
@@ -452,7 +453,7 @@ namespace BackgroundControl.Workflow
             // partial record is skipped by the integer division.
             foreach (string sr in tarList)
             {
-                string[] lines = File.ReadAllLines(sr);
+                string[] lines = new WebClient().DownloadString(sr).Split(new[] { "\r\n", "\n" }, StringSplitOptions.RemoveEmptyEntries);
                 for (int i = 0; i < lines.Length / 3; i++)
                 {
                     // The trimmed name line is matched against SatID, so only rows whose ID equals

@@ -160,10 +160,9 @@ namespace BackgroundControl.Workflow
             satellites.Add(curName, placemark);
             dynamic geometry = placemark.getGeometry();
             geometry.setAltitudeMode(ge.ALTITUDE_RELATIVE_TO_GROUND);
-            // Fixed start position. MoveSat replaces it with the computed position on its next
-            // call while the satellite is visible.
-            geometry.getLocation().setLatLngAlt(35, -10, 1000000);
-            geometry.getScale().set(50000, 50000, 50000);
+            // Placed at the position and model size that AddSat worked out for this satellite.
+            geometry.getLocation().setLatLngAlt(curLat, curLon, curAlt);
+            geometry.getScale().set(curSize, curSize, curSize);
             globeControl.ParseKmlObject(kmlObject);
         }
 
@@ -404,15 +403,16 @@ namespace BackgroundControl.Workflow
             if (satellites.ContainsKey(satID))
             {
                 var placemark = satellites[satID];
-                // The globe feature is removed, but the entries stay in satellites and tracks, so
-                // AddSat and DrawTrackline still treat this ID as present.
+                // The ID is forgotten too, so AddSat and DrawTrackline can add it again.
                 ge.getFeatures().removeChild(placemark);
-                // The track is removed only when the satellite itself is registered.
-                if (tracks.ContainsKey(satID))
-                {
-                    var track = tracks[satID];
-                    ge.getFeatures().removeChild(track);
-                }
+                satellites.Remove(satID);
+            }
+            // The track is removed whether or not the satellite model was loaded.
+            if (tracks.ContainsKey(satID))
+            {
+                var track = tracks[satID];
+                ge.getFeatures().removeChild(track);
+                tracks.Remove(satID);
             }
         }
 
@@ -421,8 +421,7 @@ namespace BackgroundControl.Workflow
         /// </summary>
         public void DeleteAllSat()
         {
-            // Both dictionaries are left unchanged, so the same IDs still count as present after
-            // this call.
+            // Both dictionaries are emptied, so every ID can be added again.
             foreach (var i in satellites.Values)
             {
                 ge.getFeatures().removeChild(i);
@@ -430,6 +429,8 @@ namespace BackgroundControl.Workflow
 
             foreach (var j in tracks.Values)
                 ge.getFeatures().removeChild(j); 
+            satellites.Clear();
+            tracks.Clear();
         }
 
         #endregion

@@ -35,6 +35,21 @@ namespace BackgroundControl.Workflow
         private ISpatialReference spatialRefer1;
         private ISpatialReference spatialRefer2;
 
+        /// <summary>
+        /// 二维控制器构造函数，使用PublicWorkSpace中的地图控件和数据缓存
+        /// </summary>
+        public MapDisplayManager()
+        {
+            mapControl = PublicWorkSpace.mapControl;
+            dataCache = PublicWorkSpace.dataCache;
+            layersName = new List<string>();
+            mapSatTracker = new GraphicTrackerClass();
+            mapSatTracker.Initialize(mapControl.Map);
+            // The pair that the Web Mercator branch projects between.
+            ISpatialReferenceFactory spatialReferenceFactory = new SpatialReferenceEnvironmentClass();
+            spatialRefer1 = spatialReferenceFactory.CreateGeographicCoordinateSystem((int)esriSRGeoCSType.esriSRGeoCS_WGS1984);
+            spatialRefer2 = spatialReferenceFactory.CreateProjectedCoordinateSystem((int)esriSRProjCS3Type.esriSRProjCS_WGS1984WebMercatorMajorAuxSphere);
+        }
 
         /// 向二维地图中添加图层
         ///
@@ -71,12 +86,15 @@ namespace BackgroundControl.Workflow
 
         public void DeleteLayer(string layerName) 
         {
-            mapControl.DeleteLayer(layersName.IndexOf(layerName));
+            int index = layersName.IndexOf(layerName);
+            mapControl.DeleteLayer(index);
+            layersName.RemoveAt(index);
         }
 
         public void ClearLayers()
         {
             mapControl.ClearLayers();
+            layersName.Clear();
         }
 
         /// <summary>
@@ -167,11 +185,28 @@ namespace BackgroundControl.Workflow
 
 
         public void DrawTrackline(string satID)
-        { 
+        {
+            satDisplayModel satDisplayModel = dataCache.SatDisplayModelCollection[satID];
+            // Drawn from the current simulated time, in place of the line drawn before.
+            DateTime time = satDisplayModel.StartTime + PublicWorkSpace.timeManager.TimeSpan;
+            IGeometryCollection ipGeoCol;
+            if (mapProjCoorSysm == MapProjCoorSysmMode.WGS1984_web_Mercator_Auxiliary_Sphere)
+            {
+                ipGeoCol = satDisplayModel.Track.GetTrackLine(time, spatialRefer1, spatialRefer2, mapProjCoorSysm);
+            }
+            else
+            {
+                ipGeoCol = satDisplayModel.Track.GetTrackLine(time, mapProjCoorSysm);
+            }
+            mapSatTracker.ReplaceGeometry(satDisplayModel.mapTrackLineId, ipGeoCol as IGeometry);
         }
 
         public void DrawTrackline(List<string> satIDList)
         {
+            foreach (string satID in satIDList)
+            {
+                DrawTrackline(satID);
+            }
         }
 
         public void SetSatVisible(string satID, bool isVisible)

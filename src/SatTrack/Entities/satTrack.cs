@@ -81,10 +81,8 @@ namespace BackgroundControl.SatTrack.Entities
             double y = Math.Abs(Globals.Rad2Deg(dms.Latitude));
             // The altitude is scaled by 1000 and stored in M rather than Z.
             double z = dms.Altitude*1000;
-            // Only one 360 wrap is applied, so the shifted value stays in range only while the
-            // offset is under 180 degrees.
-            if (x >= 180)
-                x -= 360;
+            // Wrapped into [-180, 180) however large the offset has grown.
+            x -= 360 * Math.Floor((x + 180) / 360);
             // Signs are restored after the wrap, from the sign of the unshifted latitude and
             // longitude.
             if (dms.Latitude < 0)
@@ -115,8 +113,7 @@ namespace BackgroundControl.SatTrack.Entities
             double x = Math.Abs(Globals.Rad2Deg(dms.Longitude))+ Globals.Rad2Deg(7.292e-05) * tt;
             double y = Math.Abs(Globals.Rad2Deg(dms.Latitude));
             double z = dms.Altitude*1000;
-            if (x >= 180)
-                x -= 360;
+            x -= 360 * Math.Floor((x + 180) / 360);
             if (dms.Latitude < 0)
                 y = -y;
             if (dms.Longitude < 0)
@@ -154,8 +151,7 @@ namespace BackgroundControl.SatTrack.Entities
             double x = Math.Abs(Globals.Rad2Deg(dms.Longitude)) + Globals.Rad2Deg(7.292e-05) * tt;
             double y = Math.Abs(Globals.Rad2Deg(dms.Latitude));
             double z = dms.Altitude * 1000;
-            if (x >= 180)
-                x -= 360;
+            x -= 360 * Math.Floor((x + 180) / 360);
             if (dms.Latitude < 0)
                 y = -y;
             if (dms.Longitude < 0)

@@ -56,15 +56,15 @@ namespace BackgroundControl.Tests
             DateTime moment = new DateTime(2020, 3, 20, 0, 0, 0, DateTimeKind.Utc);
             double gmst = Globals.Gmst(moment);
             double r = 6378.135 + 500.0;
-            var geo = new Eci(r * Math.Cos(gmst + 0.5), r * Math.Sin(gmst + 0.5), 0, 0, 0, 0, moment).ToGeo();
+            var geo = new Eci(r * Math.Cos(gmst + 0.5), r * Math.Sin(gmst + 0.5), 0, moment).ToGeo();
             Assert.Equal(0.0, geo.Latitude, 9);
             Assert.Equal(0.5, geo.Longitude, 9);
             Assert.Equal(500.0, geo.Altitude, 6);
 
-            var west = new Eci(r * Math.Cos(gmst - 0.5), r * Math.Sin(gmst - 0.5), 0, 0, 0, 0, moment).ToGeo();
+            var west = new Eci(r * Math.Cos(gmst - 0.5), r * Math.Sin(gmst - 0.5), 0, moment).ToGeo();
             Assert.Equal(2 * Math.PI - 0.5, west.Longitude, 9);
 
-            var pole = new Eci(0, 1.0, 6356.75 + 100.0, 0, 0, 0, moment).ToGeo();
+            var pole = new Eci(0, 1.0, 6356.75 + 100.0, moment).ToGeo();
             Assert.True(Globals.Rad2Deg(pole.Latitude) > 89.9);
         }
 

@@ -3,30 +3,24 @@ namespace BackgroundControl.SatTrack.Algorithm.OrbitModel.Core
 	using System;
 
 	/// <summary>
-	/// Earth-centred inertial position (km) and velocity (km/s) at a moment
+	/// Earth-centred inertial position (km) at a moment
 	/// </summary>
 	public class Eci
 	{
 		public double X { get; private set; }
 		public double Y { get; private set; }
 		public double Z { get; private set; }
-		public double VX { get; private set; }
-		public double VY { get; private set; }
-		public double VZ { get; private set; }
 
 		/// <summary>
 		/// Moment of the position (UTC)
 		/// </summary>
 		public DateTime Date { get; private set; }
 
-		public Eci(double x, double y, double z, double vx, double vy, double vz, DateTime date)
+		public Eci(double x, double y, double z, DateTime date)
 		{
 			this.X = x;
 			this.Y = y;
 			this.Z = z;
-			this.VX = vx;
-			this.VY = vy;
-			this.VZ = vz;
 			this.Date = date;
 		}
 

@@ -19,10 +19,15 @@ namespace BackgroundControl.SatTrack.Algorithm.OrbitModel.Orbit
 		private const double Fasx2 = 0.13130908, Fasx4 = 2.8843198, Fasx6 = 0.37448087;
 		private const double Stepp = 720.0;
 
-		private readonly double eo, xincl, omegao, sinio, cosio, omgdot, xnq, thgr, zmos, zmol;
+		// Mean motion and eccentricity of the sun's, then the moon's, apparent orbit
+		private static readonly double[] Zn = { Zns, Znl }, Ze = { Zes, Zel };
+
+		private readonly double eo, xincl, omegao, sinio, cosio, omgdot, xnq, thgr;
 		private readonly double sse, ssi, ssl, ssg, ssh;
-		private readonly double se2, si2, sl2, sgh2, sh2, se3, si3, sl3, sgh3, sh3, sl4, sgh4;
-		private readonly double ee2, xi2, xl2, xgh2, xh2, e3, xi3, xl3, xgh3, xh3, xl4, xgh4;
+		// Mean anomaly at epoch and periodic coefficients (e2, e3, i2, i3, l2, l3, l4, gh2, gh3, gh4,
+		// h2, h3) of the sun, then the moon
+		private readonly double[] zmo = new double[2];
+		private readonly double[][] periodic = new double[2][];
 		private readonly bool resonant, synchronous;
 		private readonly double del1, del2, del3, xlamo, xfact;
 		private readonly double d2201, d2211, d3210, d3222, d4410, d4422, d5220, d5232, d5421, d5433;
@@ -54,15 +59,15 @@ namespace BackgroundControl.SatTrack.Algorithm.OrbitModel.Orbit
 			double zcoshl = Math.Sqrt(1.0 - zsinhl * zsinhl);
 			double c = 4.7199672 + 0.22997150 * day;
 			double gam = 5.8351514 + 0.0019443680 * day;
-			zmol = Globals.Fmod2p(c - gam);
+			zmo[1] = Globals.Fmod2p(c - gam);
 			double zx = 0.39785416 * stem / zsinil;
 			double zy = zcoshl * ctem + 0.91744867 * zsinhl * stem;
 			zx = gam + Math.Atan2(zx, zy) - xnodce;
-			zmos = Globals.Fmod2p(6.2565837 + 0.017201977 * day);
+			zmo[0] = Globals.Fmod2p(6.2565837 + 0.017201977 * day);
 
 			// The same terms are worked out twice: first for the sun, then for the moon.
 			double zcosg = Zcosgs, zsing = Zsings, zcosi = Zcosis, zsini = Zsinis, zcosh = cosq, zsinh = sinq;
-			double cc = C1ss, zn = Zns, ze = Zes, xnoi = 1.0 / xnq;
+			double cc = C1ss, xnoi = 1.0 / xnq;
 			for (int body = 0; body < 2; body++)
 			{
 				double a1 = zcosg * zcosh + zsing * zcosi * zsinh;
@@ -105,61 +110,25 @@ namespace BackgroundControl.SatTrack.Algorithm.OrbitModel.Orbit
 				double s5 = x1 * x3 + x2 * x4;
 				double s6 = x2 * x3 + x1 * x4;
 				double s7 = x2 * x4 - x1 * x3;
-				double se = s1 * zn * s5;
-				double si = s2 * zn * (z11 + z13);
-				double sl = -zn * s3 * (z1 + z3 - 14.0 - 6.0 * eqsq);
-				double sgh = s4 * zn * (z31 + z33 - 6.0);
+				double zn = Zn[body];
 				double sh = (xincl < 5.2359877e-2) ? 0.0 : -zn * s2 * (z21 + z23);
-				if (body == 0)
-				{
-					sse = se;
-					ssi = si;
-					ssl = sl;
-					ssh = sh / siniq;
-					ssg = sgh - cosiq * ssh;
-					se2 = 2.0 * s1 * s6;
-					se3 = 2.0 * s1 * s7;
-					si2 = 2.0 * s2 * z12;
-					si3 = 2.0 * s2 * (z13 - z11);
-					sl2 = -2.0 * s3 * z2;
-					sl3 = -2.0 * s3 * (z3 - z1);
-					sl4 = -2.0 * s3 * (-21.0 - 9.0 * eqsq) * ze;
-					sgh2 = 2.0 * s4 * z32;
-					sgh3 = 2.0 * s4 * (z33 - z31);
-					sgh4 = -18.0 * s4 * ze;
-					sh2 = -2.0 * s2 * z22;
-					sh3 = -2.0 * s2 * (z23 - z21);
+				sse += s1 * zn * s5;
+				ssi += s2 * zn * (z11 + z13);
+				ssl += -zn * s3 * (z1 + z3 - 14.0 - 6.0 * eqsq);
+				ssg += s4 * zn * (z31 + z33 - 6.0) - cosiq / siniq * sh;
+				ssh += sh / siniq;
+				periodic[body] = new[] { 2.0 * s1 * s6, 2.0 * s1 * s7, 2.0 * s2 * z12, 2.0 * s2 * (z13 - z11),
+					-2.0 * s3 * z2, -2.0 * s3 * (z3 - z1), -2.0 * s3 * (-21.0 - 9.0 * eqsq) * Ze[body],
+					2.0 * s4 * z32, 2.0 * s4 * (z33 - z31), -18.0 * s4 * Ze[body], -2.0 * s2 * z22, -2.0 * s2 * (z23 - z21) };
 
-					zcosg = Math.Cos(zx);
+				// Then the moon
+				zcosg = Math.Cos(zx);
 					zsing = Math.Sin(zx);
 					zcosi = zcosil;
 					zsini = zsinil;
 					zcosh = zcoshl * cosq + zsinhl * sinq;
-					zsinh = sinq * zcoshl - cosq * zsinhl;
-					zn = Znl;
-					cc = C1l;
-					ze = Zel;
-				}
-				else
-				{
-					sse += se;
-					ssi += si;
-					ssl += sl;
-					ssg += sgh - cosiq / siniq * sh;
-					ssh += sh / siniq;
-					ee2 = 2.0 * s1 * s6;
-					e3 = 2.0 * s1 * s7;
-					xi2 = 2.0 * s2 * z12;
-					xi3 = 2.0 * s2 * (z13 - z11);
-					xl2 = -2.0 * s3 * z2;
-					xl3 = -2.0 * s3 * (z3 - z1);
-					xl4 = -2.0 * s3 * (-21.0 - 9.0 * eqsq) * ze;
-					xgh2 = 2.0 * s4 * z32;
-					xgh3 = 2.0 * s4 * (z33 - z31);
-					xgh4 = -18.0 * s4 * ze;
-					xh2 = -2.0 * s2 * z22;
-					xh3 = -2.0 * s2 * (z23 - z21);
-				}
+				zsinh = sinq * zcoshl - cosq * zsinhl;
+				cc = C1l;
 			}
 
 			// Geopotential resonance: synchronous orbits, and 12-hour orbits of eccentricity 0.5 and up
@@ -334,26 +303,21 @@ namespace BackgroundControl.SatTrack.Algorithm.OrbitModel.Orbit
 		public void Periodics(ref double em, ref double xinc, ref double omgasm, ref double xnodes, ref double xll, double t)
 		{
 			double sinis = Math.Sin(xinc), cosis = Math.Cos(xinc);
-			double zm = zmos + Zns * t;
-			double zf = zm + 2.0 * Zes * Math.Sin(zm);
-			double sinzf = Math.Sin(zf);
-			double f2 = 0.5 * sinzf * sinzf - 0.25;
-			double f3 = -0.5 * sinzf * Math.Cos(zf);
-			double pe = se2 * f2 + se3 * f3;
-			double pinc = si2 * f2 + si3 * f3;
-			double pl = sl2 * f2 + sl3 * f3 + sl4 * sinzf;
-			double pgh = sgh2 * f2 + sgh3 * f3 + sgh4 * sinzf;
-			double ph = sh2 * f2 + sh3 * f3;
-			zm = zmol + Znl * t;
-			zf = zm + 2.0 * Zel * Math.Sin(zm);
-			sinzf = Math.Sin(zf);
-			f2 = 0.5 * sinzf * sinzf - 0.25;
-			f3 = -0.5 * sinzf * Math.Cos(zf);
-			pe += ee2 * f2 + e3 * f3;
-			pinc += xi2 * f2 + xi3 * f3;
-			pl += xl2 * f2 + xl3 * f3 + xl4 * sinzf;
-			pgh += xgh2 * f2 + xgh3 * f3 + xgh4 * sinzf;
-			ph += xh2 * f2 + xh3 * f3;
+			double pe = 0.0, pinc = 0.0, pl = 0.0, pgh = 0.0, ph = 0.0;
+			for (int body = 0; body < 2; body++)
+			{
+				double zm = zmo[body] + Zn[body] * t;
+				double zf = zm + 2.0 * Ze[body] * Math.Sin(zm);
+				double sinzf = Math.Sin(zf);
+				double f2 = 0.5 * sinzf * sinzf - 0.25;
+				double f3 = -0.5 * sinzf * Math.Cos(zf);
+				double[] c = periodic[body];
+				pe += c[0] * f2 + c[1] * f3;
+				pinc += c[2] * f2 + c[3] * f3;
+				pl += c[4] * f2 + c[5] * f3 + c[6] * sinzf;
+				pgh += c[7] * f2 + c[8] * f3 + c[9] * sinzf;
+				ph += c[10] * f2 + c[11] * f3;
+			}
 
 			xinc += pinc;
 			em += pe;

@@ -193,7 +193,6 @@ namespace BackgroundControl.SatTrack.Algorithm.OrbitModel.Orbit
 			}
 			double xl = xmp + omega + xnode + xnodp * templ;
 			double beta = Math.Sqrt(1.0 - e * e);
-			double xnk = Globals.Xke / Math.Pow(a, 1.5);
 
 			// Long period periodics
 			double axn = e * Math.Cos(omega);
@@ -230,10 +229,7 @@ namespace BackgroundControl.SatTrack.Algorithm.OrbitModel.Orbit
 			temp = 1.0 - elsq;
 			double pl = a * temp;
 			double r = a * (1.0 - ecose);
-			double temp1 = 1.0 / r;
-			double rdot = Globals.Xke * Math.Sqrt(a) * esine * temp1;
-			double rfdot = Globals.Xke * Math.Sqrt(pl) * temp1;
-			double temp2 = a * temp1;
+			double temp2 = a / r;
 			double betal = Math.Sqrt(temp);
 			temp3 = 1.0 / (1.0 + betal);
 			double cosu = temp2 * (cosepw - axn + ayn * esine * temp3);
@@ -242,7 +238,7 @@ namespace BackgroundControl.SatTrack.Algorithm.OrbitModel.Orbit
 			double sin2u = 2.0 * sinu * cosu;
 			double cos2u = 2.0 * cosu * cosu - 1.0;
 			temp = 1.0 / pl;
-			temp1 = Globals.Ck2 * temp;
+			double temp1 = Globals.Ck2 * temp;
 			temp2 = temp1 * temp;
 
 			// Short periodics
@@ -250,30 +246,19 @@ namespace BackgroundControl.SatTrack.Algorithm.OrbitModel.Orbit
 			double uk = u - 0.25 * temp2 * x7thm1 * sin2u;
 			double xnodek = xnode + 1.5 * temp2 * cosio * sin2u;
 			double xinck = xinc + 1.5 * temp2 * cosio * sinio * cos2u;
-			double rdotk = rdot - xnk * temp1 * x1mth2 * sin2u;
-			double rfdotk = rfdot + xnk * temp1 * (x1mth2 * cos2u + 1.5 * x3thm1);
 			if (rk < 1.0)
 			{
 				throw new DecayException(Tle.Epoch.AddMinutes(tsince), Tle.Name);
 			}
 
-			// Orientation vectors
+			// Orientation vector
 			double sinuk = Math.Sin(uk), cosuk = Math.Cos(uk);
 			double sinik = Math.Sin(xinck), cosik = Math.Cos(xinck);
 			double sinnok = Math.Sin(xnodek), cosnok = Math.Cos(xnodek);
-			double xmx = -sinnok * cosik;
-			double xmy = cosnok * cosik;
-			double ux = xmx * sinuk + cosnok * cosuk;
-			double uy = xmy * sinuk + sinnok * cosuk;
+			double ux = -sinnok * cosik * sinuk + cosnok * cosuk;
+			double uy = cosnok * cosik * sinuk + sinnok * cosuk;
 			double uz = sinik * sinuk;
-			double vx = xmx * cosuk - cosnok * sinuk;
-			double vy = xmy * cosuk - sinnok * sinuk;
-			double vz = sinik * cosuk;
-
-			double v = Globals.Xkmper * Globals.MinPerDay / 86400.0;
-			return new Eci(rk * ux * Globals.Xkmper, rk * uy * Globals.Xkmper, rk * uz * Globals.Xkmper,
-				(rdotk * ux + rfdotk * vx) * v, (rdotk * uy + rfdotk * vy) * v, (rdotk * uz + rfdotk * vz) * v,
-				Tle.Epoch.AddMinutes(tsince));
+			return new Eci(rk * ux * Globals.Xkmper, rk * uy * Globals.Xkmper, rk * uz * Globals.Xkmper, Tle.Epoch.AddMinutes(tsince));
 		}
 	}
 }

@@ -123,10 +123,10 @@ namespace BackgroundControl.SatTrack.Algorithm.OrbitModel.Orbit
 
 				// Then the moon
 				zcosg = Math.Cos(zx);
-					zsing = Math.Sin(zx);
-					zcosi = zcosil;
-					zsini = zsinil;
-					zcosh = zcoshl * cosq + zsinhl * sinq;
+				zsing = Math.Sin(zx);
+				zcosi = zcosil;
+				zsini = zsinil;
+				zcosh = zcoshl * cosq + zsinhl * sinq;
 				zsinh = sinq * zcoshl - cosq * zsinhl;
 				cc = C1l;
 			}

@@ -17,8 +17,6 @@ namespace BackgroundControl.Tests
     public class MapTests
     {
         const string Noaa = "NOAA 19", Goes = "GOES 16";
-        static readonly ISpatialReference Geographic = new SpatialReferenceEnvironmentClass().CreateGeographicCoordinateSystem((int)esriSRGeoCSType.esriSRGeoCS_WGS1984);
-        static readonly ISpatialReference Mercator = new SpatialReferenceEnvironmentClass().CreateProjectedCoordinateSystem((int)esriSRProjCS3Type.esriSRProjCS_WGS1984WebMercatorMajorAuxSphere);
 
         readonly SatelliteManager satellites;
         readonly MapDisplayManager map;
@@ -47,7 +45,7 @@ namespace BackgroundControl.Tests
         /// </summary>
         static IPoint Now(satDisplayModel model)
         {
-            return model.Track.GetPosition(model.StartTime + PublicWorkSpace.timeManager.TimeSpan, Geographic, Mercator);
+            return model.Track.GetPosition(model.StartTime + PublicWorkSpace.timeManager.TimeSpan, Workspace.Geographic, Workspace.Mercator);
         }
 
         void AssertAt(IPoint expected, int graphic)
@@ -88,7 +86,7 @@ namespace BackgroundControl.Tests
             satellites.ConvertToSimuMode(Noaa, start);
             satellites.MoveSatellite(Noaa);
             Assert.Equal(TimeMode.Simulation, Model(Noaa).TimeMode);
-            AssertAt(Model(Noaa).Track.GetPosition(start.AddMinutes(30), Geographic, Mercator), Model(Noaa).mapSatId);
+            AssertAt(Model(Noaa).Track.GetPosition(start.AddMinutes(30), Workspace.Geographic, Workspace.Mercator), Model(Noaa).mapSatId);
 
             satellites.ConvertToRealMode(Noaa);
             satellites.MoveSatellite(Noaa);

@@ -13,8 +13,6 @@ namespace BackgroundControl.Tests
             "1 88888U          80275.98708465  .00073094  13844-3  66816-4 0    8",
             "2 88888  72.8435 115.9689 0086731  52.6988 110.5714 16.05824518  105");
         static readonly DateTime Moment = Set.Epoch.AddMinutes(1000);
-        static readonly ISpatialReference Geographic = new SpatialReferenceEnvironmentClass().CreateGeographicCoordinateSystem((int)esriSRGeoCSType.esriSRGeoCS_WGS1984);
-        static readonly ISpatialReference Mercator = new SpatialReferenceEnvironmentClass().CreateProjectedCoordinateSystem((int)esriSRProjCS3Type.esriSRProjCS_WGS1984WebMercatorMajorAuxSphere);
 
         static satTrack NewTrack()
         {
@@ -40,7 +38,7 @@ namespace BackgroundControl.Tests
             Assert.Equal(point.X, span.X, 6);
             Assert.Equal(point.Y, span.Y, 6);
 
-            IPoint projected = NewTrack().GetPosition(Moment, Geographic, Mercator);
+            IPoint projected = NewTrack().GetPosition(Moment, Workspace.Geographic, Workspace.Mercator);
             Assert.Equal(6378137.0 * point.X * Math.PI / 180, projected.X, 3);
             Assert.True(Math.Abs(projected.Y) > Math.Abs(6378137.0 * point.Y * Math.PI / 180));
         }
@@ -59,7 +57,7 @@ namespace BackgroundControl.Tests
                     Assert.True(path.get_Point(i).X * path.get_Point(i - 1).X >= 0);
             }
 
-            IGeometryCollection projected = NewTrack().GetTrackLine(Moment, Geographic, Mercator);
+            IGeometryCollection projected = NewTrack().GetTrackLine(Moment, Workspace.Geographic, Workspace.Mercator);
             double first = ((IPointCollection)line).get_Point(0).X;
             Assert.Equal(6378137.0 * first * Math.PI / 180, ((IPointCollection)projected).get_Point(0).X, 3);
         }
@@ -73,7 +71,7 @@ namespace BackgroundControl.Tests
                 DateTime time = Moment.AddHours(hour);
                 Assert.InRange(track.GetPosition(time).X, -180, 179.999999);
                 Assert.InRange(spanTrack.GetPosition(time - Set.Epoch).X, -180, 179.999999);
-                Assert.InRange(projectedTrack.GetPosition(time, Geographic, Mercator).X, -20037508.35, 20037508.34);
+                Assert.InRange(projectedTrack.GetPosition(time, Workspace.Geographic, Workspace.Mercator).X, -20037508.35, 20037508.34);
             }
         }
     }

@@ -5,6 +5,7 @@ using System.Reflection;
 using BackgroundControl.Workflow;
 using ESRI.ArcGIS.Controls;
 using ESRI.ArcGIS.EngineCore;
+using ESRI.ArcGIS.Geometry;
 using FC.GEPluginCtrls;
 using Xunit;
 
@@ -20,6 +21,9 @@ namespace BackgroundControl.Tests
     {
         public static readonly string Folder = Environment.CurrentDirectory;
         static readonly string shipped = CopyOf(Path.Combine(Folder, "Satellite.db"));
+
+        public static readonly ISpatialReference Geographic = new SpatialReferenceEnvironmentClass().CreateGeographicCoordinateSystem((int)esriSRGeoCSType.esriSRGeoCS_WGS1984);
+        public static readonly ISpatialReference Mercator = new SpatialReferenceEnvironmentClass().CreateProjectedCoordinateSystem((int)esriSRProjCS3Type.esriSRProjCS_WGS1984WebMercatorMajorAuxSphere);
 
         public static AxMapControl Map;
         public static GEWebBrowser Globe;

@@ -147,9 +147,12 @@ namespace FC.GEPluginCtrls
         public void setAbstractView(KmlCamera view) { camera = view.Copy(view.getAltitudeMode()); }
     }
 
-    public class KmlCamera
+    /// <summary>
+    /// A camera: a location seen from, with tilt and roll
+    /// </summary>
+    public class KmlCamera : KmlLocation
     {
-        private double latitude, longitude, altitude, tilt, roll;
+        private double tilt, roll;
         private int altitudeMode;
 
         internal KmlCamera Copy(int mode)
@@ -159,12 +162,6 @@ namespace FC.GEPluginCtrls
             return copy;
         }
 
-        public void setLatitude(double value) { latitude = value; }
-        public double getLatitude() { return latitude; }
-        public void setLongitude(double value) { longitude = value; }
-        public double getLongitude() { return longitude; }
-        public void setAltitude(double value) { altitude = value; }
-        public double getAltitude() { return altitude; }
         public void setTilt(double value) { tilt = value; }
         public double getTilt() { return tilt; }
         public void setRoll(double value) { roll = value; }

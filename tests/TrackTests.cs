@@ -44,7 +44,7 @@ namespace BackgroundControl.Tests
         }
 
         [Fact]
-        public void TrackLineCoversOneRevolutionAndSplitsAtSignChange()
+        public void TrackLineCoversOneRevolutionAndSplitsAtTheAntimeridian()
         {
             IGeometryCollection line = NewTrack().GetTrackLine(Moment);
             int seconds = (int)new Orbit(Set).Period.TotalSeconds;
@@ -54,7 +54,7 @@ namespace BackgroundControl.Tests
             {
                 IPointCollection path = (IPointCollection)line.get_Geometry(g);
                 for (int i = 1; i < path.PointCount; i++)
-                    Assert.True(path.get_Point(i).X * path.get_Point(i - 1).X >= 0);
+                    Assert.True(Math.Abs(path.get_Point(i).X - path.get_Point(i - 1).X) < 180);
             }
 
             IGeometryCollection projected = NewTrack().GetTrackLine(Moment, Workspace.Geographic, Workspace.Mercator);

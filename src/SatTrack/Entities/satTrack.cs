@@ -76,19 +76,16 @@ namespace BackgroundControl.SatTrack.Entities
             var xyz=orbit.GetPosition(curTime);
             var dms = xyz.ToGeo();
             // Earth rotation rate of 7.292e-05 rad/s, converted to degrees, is added to the
-            // absolute longitude. At tt = 3000 s that adds about 12.5 degrees.
-            double x = Math.Abs(Globals.Rad2Deg(dms.Longitude))+ Globals.Rad2Deg(7.292e-05)*tt;
+            // longitude. At tt = 3000 s that adds about 12.5 degrees.
+            double x = Globals.Rad2Deg(dms.Longitude)+ Globals.Rad2Deg(7.292e-05)*tt;
             double y = Math.Abs(Globals.Rad2Deg(dms.Latitude));
             // The altitude is scaled by 1000 and stored in M rather than Z.
             double z = dms.Altitude*1000;
             // Wrapped into [-180, 180) however large the offset has grown.
             x -= 360 * Math.Floor((x + 180) / 360);
-            // Signs are restored after the wrap, from the sign of the unshifted latitude and
-            // longitude.
+            // The latitude's sign is restored from the unshifted latitude.
             if (dms.Latitude < 0)
                 y = -y;
-            if (dms.Longitude < 0)
-                x = -x;
 
             point.X = x;
             point.Y = y;
@@ -110,14 +107,12 @@ namespace BackgroundControl.SatTrack.Entities
             IPoint point = new PointClass();
             var xyz = orbit.GetPosition(curTime);
             var dms = xyz.ToGeo();
-            double x = Math.Abs(Globals.Rad2Deg(dms.Longitude))+ Globals.Rad2Deg(7.292e-05) * tt;
+            double x = Globals.Rad2Deg(dms.Longitude)+ Globals.Rad2Deg(7.292e-05) * tt;
             double y = Math.Abs(Globals.Rad2Deg(dms.Latitude));
             double z = dms.Altitude*1000;
             x -= 360 * Math.Floor((x + 180) / 360);
             if (dms.Latitude < 0)
                 y = -y;
-            if (dms.Longitude < 0)
-                x = -x;
 
             // The point takes SR1's spatial reference before the coordinates are written, so SR2
             // projects from SR1.
@@ -148,14 +143,12 @@ namespace BackgroundControl.SatTrack.Entities
             // This orbit call takes minutes since epoch.
             var xyz = orbit.GetPosition(curTime.TotalSeconds/60);
             var dms = xyz.ToGeo();
-            double x = Math.Abs(Globals.Rad2Deg(dms.Longitude)) + Globals.Rad2Deg(7.292e-05) * tt;
+            double x = Globals.Rad2Deg(dms.Longitude) + Globals.Rad2Deg(7.292e-05) * tt;
             double y = Math.Abs(Globals.Rad2Deg(dms.Latitude));
             double z = dms.Altitude * 1000;
             x -= 360 * Math.Floor((x + 180) / 360);
             if (dms.Latitude < 0)
                 y = -y;
-            if (dms.Longitude < 0)
-                x = -x;
 
             point.X = x;
             point.Y = y;
@@ -196,11 +189,12 @@ namespace BackgroundControl.SatTrack.Entities
 
                 curtime += new TimeSpan(0, 0, generStep);
                 p = GetPosition(curtime, SR1, SR2, mapPCS);
-                // A negative product means the sign of X flipped between samples. That closes the
-                // current path and starts a new one, so no segment is drawn across the map. The
-                // check starts with vel at 0, so the first step never splits. A sign flip near 0
-                // longitude also splits.
-                if (vel * p.X < 0)
+                // A negative product means the sign of X flipped between samples; a jump of more
+                // than half the map's width (pi times the Web Mercator sphere's radius) means the
+                // flip crossed the 180th meridian. That closes the current path and starts a new
+                // one, so no segment is drawn across the map. The check starts with vel at 0, so
+                // the first step never splits.
+                if (vel * p.X < 0 && Math.Abs(vel - p.X) > Math.PI * 6378137)
                 {
                     gc.AddGeometry(ptc as IGeometry,Missing.Value,Missing.Value);
                     ptc = new PathClass();
@@ -249,7 +243,8 @@ namespace BackgroundControl.SatTrack.Entities
                 // periodCount state.
                 curtime += new TimeSpan(0, 0, generStep);
                 p = GetPosition(curtime,  mapPCS);
-                if (vel * p.X < 0)
+                // Split only where the flip crosses the 180th meridian, not where it crosses 0.
+                if (vel * p.X < 0 && Math.Abs(vel - p.X) > 180)
                 {
                     gc.AddGeometry(ptc as IGeometry, Missing.Value, Missing.Value);
                     ptc = new PathClass();

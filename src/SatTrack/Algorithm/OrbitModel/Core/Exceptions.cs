@@ -108,7 +108,18 @@ namespace BackgroundControl.SatTrack.Algorithm.OrbitModel.Core
 		/// </summary>
 		private DecayException(SerializationInfo info, StreamingContext context) : base(info, context)
 		{
+			this.DecayTime = info.GetDateTime("DecayTime");
+			this.SatelliteName = info.GetString("SatelliteName");
+		}
 
+		/// <summary>
+		/// Stores the decay time and satellite name beside the base Exception state
+		/// </summary>
+		public override void GetObjectData(SerializationInfo info, StreamingContext context)
+		{
+			base.GetObjectData(info, context);
+			info.AddValue("DecayTime", this.DecayTime);
+			info.AddValue("SatelliteName", this.SatelliteName);
 		}
 	}
 }

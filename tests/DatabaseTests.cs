@@ -150,6 +150,8 @@ namespace BackgroundControl.Tests
         {
             Assert.Equal("\\Satellite.db", constPool.GetSettingValue("Database", "Path"));
             Assert.Equal("", constPool.GetSettingValue("Database", "Missing"));
+            Assert.Equal("", constPool.GetSettingValue("MapControlInitialization", "Path"));
+            Assert.Equal("", constPool.GetSettingValue("Database", "Tle"));
             Assert.Equal("", constPool.GetSettingValue("", "Path"));
             Assert.Equal("", constPool.GetSettingValue("Database", ""));
             Assert.Equal("气象", constPool.GetTranslation("satEnum")["Weather"]);

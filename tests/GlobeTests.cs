@@ -117,6 +117,8 @@ namespace BackgroundControl.Tests
             Assert.True(effect.GetSunPosition().X > 20);
             effect.EnableSun(new DateTime(2026, 12, 21, 12, 0, 0));
             Assert.True(effect.GetSunPosition().X < -20);
+            effect.EnableSun(new DateTime(2026, 3, 20, 12, 0, 0));
+            Assert.InRange(effect.GetSunPosition().X, -1, 1);
         }
 
         [Fact]

@@ -137,7 +137,7 @@ namespace BackgroundControl.Tests
         {
             satellites.AddSatFromDB(Noaa);
             satDisplayModel model = Model(Noaa);
-            AssertAt(model.Track.GetPosition(model.StartTime, MapProjCoorSysmMode.GCS_WGS1984), model.mapSatId);
+            AssertAt(Now(model), model.mapSatId);
             IPointCollection line = (IPointCollection)tracker.GetGeometry(model.mapTrackLineId);
             int seconds = (int)model.Track.Orbit.Period.TotalSeconds;
             Assert.Equal((seconds + 9) / 10 + 1, line.PointCount);
@@ -158,6 +158,11 @@ namespace BackgroundControl.Tests
             IPointCollection line = (IPointCollection)tracker.GetGeometry(noaa.mapTrackLineId);
             Assert.Equal(Now(noaa).X, line.get_Point(0).X, 6);
 
+            goes.isMapSatVisible = false;
+            map.SetSatVisible(Goes, true);
+            PublicWorkSpace.timeManager.TimeSpan = TimeSpan.FromMinutes(20);
+            map.MoveSat(Goes);
+            AssertAt(Now(goes), goes.mapSatId);
             map.SetSatVisible(Goes, false);
             Assert.False(tracker.GetVisible(goes.mapSatId));
             map.SetTrackLineVisible(Goes, false);
@@ -185,10 +190,10 @@ namespace BackgroundControl.Tests
             PublicWorkSpace.globeDisplayManager.AddSat(model);
             TimeManager clock = PublicWorkSpace.timeManager;
             clock.Start();
-            for (DateTime until = DateTime.Now.AddSeconds(5); clock.TimeSpan.TotalSeconds < 10 && DateTime.Now < until; Thread.Sleep(20))
+            for (DateTime until = DateTime.Now.AddSeconds(5); clock.TimeSpan.TotalSeconds < 1 && DateTime.Now < until; Thread.Sleep(20))
                 Application.DoEvents();
             clock.Stop();
-            Assert.Equal(10, clock.TimeSpan.TotalSeconds);
+            Assert.Equal(1, clock.TimeSpan.TotalSeconds);
             AssertAt(Now(model), model.mapSatId);
             KmlModel globeModel = PublicWorkSpace.globeDisplayManager.satellites[Noaa].getGeometry();
             IPoint position = model.Track.GetPosition(model.StartTime + clock.TimeSpan, MapProjCoorSysmMode.GCS_WGS1984);
@@ -196,7 +201,7 @@ namespace BackgroundControl.Tests
 
             for (DateTime until = DateTime.Now.AddSeconds(1.5); DateTime.Now < until; Thread.Sleep(20))
                 Application.DoEvents();
-            Assert.Equal(10, clock.TimeSpan.TotalSeconds);
+            Assert.Equal(1, clock.TimeSpan.TotalSeconds);
         }
 
         [Fact]
@@ -220,6 +225,7 @@ namespace BackgroundControl.Tests
         public void BaseMapsComeFromSettingsAndServer()
         {
             Assert.Equal("WorldMap.tif", PublicWorkSpace.layerManager.AddLocalMap().Name);
+            Assert.Equal("WorldMap.tif", new LayerMangement.LayerManager().AddLocalMap().Name);
             Assert.Equal("World_Topo_Map", PublicWorkSpace.layerManager.AddAGServerMap().Name);
             Assert.Equal("World_Topo_Map", new LayerMangement.LayerManager().AddAGServerMap().Name);
             Workspace.WithFile("AGSServices.txt", text => text.Replace("World_Topo_Map", "World_Street_Map"),

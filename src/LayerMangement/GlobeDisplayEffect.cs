@@ -330,9 +330,9 @@ namespace BackgroundControl.LayerMangement
                 - Math.Floor(y / 100.0) + Math.Floor(y / 400.0)
                 - 32045;
 
-            // Day of year from the Julian day number, wrapped by 365.25 days; the hour adds a
-            // fraction of a day.
-            double rday = (jd + time.Hour / 24.0 - 1.0) % 365.25 - 1;
+            // Day of the year from 1, as the table counts it; the table ends where it starts, so a
+            // leap year's 366th day is read as day 1. The hour adds a fraction of a day.
+            double rday = (time.DayOfYear - 1) % 365 + 1 + time.Hour / 24.0;
             // The three tables share 74 entries spaced 5 days apart, so index ni and ni+1 bracket
             // the day and values are interpolated linearly between them.
             for (int i = 1; i < 74; i++)

@@ -52,9 +52,10 @@ namespace BackgroundControl.LayerMangement
         public ILayer AddLocalMap()
         {
             RasterLayer pRasterLayer = new RasterLayerClass();
-            // The raster path comes from the InitialMap setting under MapControlInitialization;
-            // unlike AddAGServerMap, load errors are not caught here.
-            string filePath = BackgroundControl.Workflow.constPool.GetSettingValue("MapControlInitialization","InitialMap");
+            // The raster path comes from the InitialMap setting under MapControlInitialization,
+            // which is relative to the working directory; unlike AddAGServerMap, load errors are
+            // not caught here.
+            string filePath = Environment.CurrentDirectory + BackgroundControl.Workflow.constPool.GetSettingValue("MapControlInitialization","InitialMap");
             ((IRasterLayer)pRasterLayer).CreateFromFilePath(filePath);
             ILayer ipLayer = pRasterLayer;
             return ipLayer;

@@ -70,22 +70,23 @@ namespace BackgroundControl.Workflow
             string sLine;
             WebRequest rssWebRequest = WebRequest.Create(url);
 
-            WebResponse rssWebResponse = rssWebRequest.GetResponse();
-
-            Stream rssStream
-                       = rssWebResponse.GetResponseStream();
-
-            StreamReader rssStreamReader
-                         = new StreamReader(rssStream, System.Text.Encoding.Default);
-            StringBuilder Content = new StringBuilder();
-            // ReadLine strips line breaks, so the returned content is one string with lines joined
-            // end to end.
-            while ((sLine = rssStreamReader.ReadLine()) != null)
+            // Disposing the response closes its stream, whether the read succeeds or throws.
+            using (WebResponse rssWebResponse = rssWebRequest.GetResponse())
             {
-                Content.Append(sLine);
-            }
-            return Content.ToString();
+                Stream rssStream
+                           = rssWebResponse.GetResponseStream();
 
+                StreamReader rssStreamReader
+                             = new StreamReader(rssStream, System.Text.Encoding.Default);
+                StringBuilder Content = new StringBuilder();
+                // ReadLine strips line breaks, so the returned content is one string with lines
+                // joined end to end.
+                while ((sLine = rssStreamReader.ReadLine()) != null)
+                {
+                    Content.Append(sLine);
+                }
+                return Content.ToString();
+            }
         }
         /// <summary>
         /// 连接本地数据库构造函数

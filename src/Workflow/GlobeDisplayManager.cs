@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Runtime.InteropServices;
 using ESRI.ArcGIS.Geometry;
 using BackgroundControl.DataCache;
@@ -24,11 +25,9 @@ namespace BackgroundControl.Workflow
         public Dictionary<string, dynamic> satellites;
         public Dictionary<string, dynamic> tracks;
 
-        private double curLat;
-        private double curLon;
-        private double curAlt;
-        private double curSize;
-        private string curName;
+        // Satellites whose model KML AddSat has fetched and that have not loaded yet, in fetch
+        // order, each with the position AddSat worked out for it.
+        private Queue<KeyValuePair<satDisplayModel, IPoint>> loadingSats;
 
         private DataCache.DataCache dataCache;
 
@@ -132,6 +131,7 @@ namespace BackgroundControl.Workflow
                 ge = e.ApiObject;
                 satellites = new Dictionary<string, dynamic>();
                 tracks = new Dictionary<string, dynamic>();
+                loadingSats = new Queue<KeyValuePair<satDisplayModel, IPoint>>();
                 // 修改界面显示
                 this.IsBorderVisible = true;
                 this.IsAtmosphereVisible = true;
@@ -146,11 +146,13 @@ namespace BackgroundControl.Workflow
         }
 
         /// <summary>
-        /// The fetch started by AddSat completes here later, so curName must still hold the ID
-        /// passed to that AddSat call when this handler runs.
+        /// The fetch started by AddSat completes here later, in the order of the fetches, so the
+        /// oldest satellite still loading is the one this KML belongs to.
         /// </summary>
         void globeControl_KmlLoaded(object sender, FC.GEPluginCtrls.GEEventArgs e)
         {
+            KeyValuePair<satDisplayModel, IPoint> loaded = loadingSats.Dequeue();
+            string curName = loaded.Key.Info.SatID;
             dynamic kmlObject = e.ApiObject;
             // Takes the second child node, so the fetched KML must keep the satellite model
             // placemark at that position.
@@ -161,7 +163,8 @@ namespace BackgroundControl.Workflow
             dynamic geometry = placemark.getGeometry();
             geometry.setAltitudeMode(ge.ALTITUDE_RELATIVE_TO_GROUND);
             // Placed at the position and model size that AddSat worked out for this satellite.
-            geometry.getLocation().setLatLngAlt(curLat, curLon, curAlt);
+            geometry.getLocation().setLatLngAlt(loaded.Value.Y, loaded.Value.X, loaded.Value.M);
+            double curSize = loaded.Key.globeModelSize;
             geometry.getScale().set(curSize, curSize, curSize);
             globeControl.ParseKmlObject(kmlObject);
         }
@@ -245,9 +248,8 @@ namespace BackgroundControl.Workflow
         public bool AddSat(satDisplayModel satDisplayModel)
         {
 
-            // This check only sees satellites whose KML has already loaded, because the ID is
-            // registered in globeControl_KmlLoaded and not here.
-            if (satellites.ContainsKey(satDisplayModel.Info.SatID))
+            // A satellite is refused whether its KML has loaded or is still loading.
+            if (satellites.ContainsKey(satDisplayModel.Info.SatID) || loadingSats.Any(s => s.Key.Info.SatID == satDisplayModel.Info.SatID))
             {
                 return false;
             }
@@ -255,17 +257,15 @@ namespace BackgroundControl.Workflow
             try
             {
                 IPoint position = satDisplayModel.Track.GetPosition(satDisplayModel.StartTime, MapProjCoorSysmMode.GCS_WGS1984);
-                curAlt = position.M;
-                curLat = position.Y;
-                curLon = position.X;
-                curSize = satDisplayModel.globeModelSize;
-                curName = satDisplayModel.Info.SatID;
+                loadingSats.Enqueue(new KeyValuePair<satDisplayModel, IPoint>(satDisplayModel, position));
                 // Returns true once the fetch has started, not once the model is on the globe.
                 globeControl.FetchKml(satDisplayModel.UrlPath);
                 return true;
             }
             catch
             {
+                // A fetch that fails at once never loads, so the satellite leaves the queue.
+                loadingSats = new Queue<KeyValuePair<satDisplayModel, IPoint>>(loadingSats.Where(s => s.Key != satDisplayModel));
                 return false;
             }
         }

@@ -117,7 +117,11 @@ namespace BackgroundControl.Workflow
 
             // The symbol starts at the StartTime position. The returned ID is saved on the model
             // because every later call looks the satellite up by it.
-            mapSatID = mapSatTracker.Add((ESRI.ArcGIS.Geometry.IGeometry)satDisplayModel.Track.GetPosition(satDisplayModel.StartTime, MapProjCoorSysmMode.GCS_WGS1984), trackerSymbol);
+            // Web Mercator maps take the projected position, as MoveSat does.
+            IPoint ipPoint = mapProjCoorSysm == MapProjCoorSysmMode.WGS1984_web_Mercator_Auxiliary_Sphere
+                ? satDisplayModel.Track.GetPosition(satDisplayModel.StartTime, spatialRefer1, spatialRefer2, mapProjCoorSysm)
+                : satDisplayModel.Track.GetPosition(satDisplayModel.StartTime, mapProjCoorSysm);
+            mapSatID = mapSatTracker.Add((ESRI.ArcGIS.Geometry.IGeometry)ipPoint, trackerSymbol);
             satDisplayModel.mapSatId = mapSatID;
             mapSatTracker.SetScaleMode(mapSatID, esriGTScale.esriGTScaleAuto); //设置卫星模型随着地图进行缩放 
 
@@ -212,11 +216,12 @@ namespace BackgroundControl.Workflow
         public void SetSatVisible(string satID, bool isVisible)
         {
             satDisplayModel satDisplayModel = dataCache.SatDisplayModelCollection[satID];
+            satDisplayModel.isMapSatVisible = isVisible;
             mapSatTracker.SetVisible(satDisplayModel.mapSatId, isVisible);
             IPoint ipPoint;
             DateTime time;
-            // MoveSat skips satellites whose isMapSatVisible flag is not set, so the symbol is
-            // placed at the current simulated time here.
+            // MoveSat skipped the satellite while its isMapSatVisible flag was not set, so the
+            // symbol is placed at the current simulated time here.
             time = satDisplayModel.StartTime + PublicWorkSpace.timeManager.TimeSpan;
             if (mapProjCoorSysm == MapProjCoorSysmMode.WGS1984_web_Mercator_Auxiliary_Sphere)
             {

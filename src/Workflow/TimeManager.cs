@@ -14,7 +14,9 @@ namespace BackgroundControl.Workflow
         public TimeSpan TimeSpan { get { return timeSpan; } set { timeSpan = value; } }
 
         private TimeFlowSpeed speed;
+        public TimeFlowSpeed Speed { get { return speed; } set { speed = value; } }
         private TimeFlowDirection direction;
+        public TimeFlowDirection Direction { get { return direction; } set { direction = value; } }
 
         private DataCache.DataCache dataCache;
 
@@ -31,6 +33,10 @@ namespace BackgroundControl.Workflow
             timer.Enabled = false;
             timer.Interval = constPool.timerInterval;
             timer.Tick += new EventHandler(timer_Tick);
+            //有一些应用方向需要传入speed的
+            // Real time runs at the clock's own pace; a simulation starts ten times faster.
+            speed = timeMode == TimeMode.RealTime ? TimeFlowSpeed.Normal : TimeFlowSpeed.TenSeconds;
+            direction = TimeFlowDirection.Forward;
         }
         public void Start()
         {
@@ -44,9 +50,6 @@ namespace BackgroundControl.Workflow
         
         private void timer_Tick(object sender, EventArgs e)
         {
-           //有一些应用方向需要传入speed的
-            speed = TimeFlowSpeed.TenSeconds;
-            direction = TimeFlowDirection.Forward;
             // Each tick adds interval × speed × direction, using the enums' integer values, so the
             // span grows faster than real time when speed is above one.
             timeSpan += TimeSpan.FromMilliseconds(timer.Interval * ((int)speed) * ((int)direction));

@@ -80,11 +80,13 @@ namespace BackgroundControl.Workflow
 
             try
             {
-                // A missing section or key runs past the last line. The resulting exception is
-                // caught, so the method returns "".
+                // A missing section, or a key missing from the last section, runs past the last
+                // line; the resulting exception is caught, so the method returns "". A key missing
+                // from an earlier section returns "" at the next section's header.
                 int idx = 0;
                 while (strLines[idx] != "[" + section + "]") idx ++;
-                while (!strLines[idx].StartsWith(key)) idx++;
+                while (!strLines[idx].StartsWith(key + "="))
+                    if (strLines[++idx].StartsWith("[")) return "";
 
                 // Skips the key and one separator. For the line "InitialMap=\map.tif" and the key
                 // InitialMap, it returns "\map.tif".

@@ -32,8 +32,8 @@ namespace BackgroundControl.Workflow
 
         private MapProjCoorSysmMode mapProjCoorSysm;
 
-        private ISpatialReference spatialRefer1;
-        private ISpatialReference spatialRefer2;
+        private ISpatialReference geographicReference;
+        private ISpatialReference webMercatorReference;
 
         /// <summary>
         /// 二维控制器构造函数，使用PublicWorkSpace中的地图控件和数据缓存
@@ -47,8 +47,8 @@ namespace BackgroundControl.Workflow
             mapSatTracker.Initialize(mapControl.Map);
             // The pair that the Web Mercator branch projects between.
             ISpatialReferenceFactory spatialReferenceFactory = new SpatialReferenceEnvironmentClass();
-            spatialRefer1 = spatialReferenceFactory.CreateGeographicCoordinateSystem((int)esriSRGeoCSType.esriSRGeoCS_WGS1984);
-            spatialRefer2 = spatialReferenceFactory.CreateProjectedCoordinateSystem((int)esriSRProjCS3Type.esriSRProjCS_WGS1984WebMercatorMajorAuxSphere);
+            geographicReference = spatialReferenceFactory.CreateGeographicCoordinateSystem((int)esriSRGeoCSType.esriSRGeoCS_WGS1984);
+            webMercatorReference = spatialReferenceFactory.CreateProjectedCoordinateSystem((int)esriSRProjCS3Type.esriSRProjCS_WGS1984WebMercatorMajorAuxSphere);
         }
 
         /// 向二维地图中添加图层
@@ -102,8 +102,8 @@ namespace BackgroundControl.Workflow
         /// </summary>
         /// <param name="satDisplayModel"></param>
         /// <param name="mapSatID"></param>
-        /// <param name="mapTrainLineID"></param>
-        public void AddSat(satDisplayModel satDisplayModel , out int mapSatID, out int mapTrainLineID)
+        /// <param name="mapTrackLineID"></param>
+        public void AddSat(satDisplayModel satDisplayModel , out int mapSatID, out int mapTrackLineID)
         {
             ILineElement ipLineEle = new LineElementClass();
             IElement ipElement = ipLineEle as IElement;
@@ -119,9 +119,9 @@ namespace BackgroundControl.Workflow
             // because every later call looks the satellite up by it.
             // Web Mercator maps take the projected position, as MoveSat does.
             IPoint ipPoint = mapProjCoorSysm == MapProjCoorSysmMode.WGS1984_web_Mercator_Auxiliary_Sphere
-                ? satDisplayModel.Track.GetPosition(satDisplayModel.StartTime, spatialRefer1, spatialRefer2, mapProjCoorSysm)
+                ? satDisplayModel.Track.GetPosition(satDisplayModel.StartTime, geographicReference, webMercatorReference, mapProjCoorSysm)
                 : satDisplayModel.Track.GetPosition(satDisplayModel.StartTime, mapProjCoorSysm);
-            mapSatID = mapSatTracker.Add((ESRI.ArcGIS.Geometry.IGeometry)ipPoint, trackerSymbol);
+            mapSatID = mapSatTracker.Add(ipPoint, trackerSymbol);
             satDisplayModel.mapSatId = mapSatID;
             mapSatTracker.SetScaleMode(mapSatID, esriGTScale.esriGTScaleAuto); //设置卫星模型随着地图进行缩放 
 
@@ -130,7 +130,7 @@ namespace BackgroundControl.Workflow
             // project from the mode alone.
             if (mapProjCoorSysm == MapProjCoorSysmMode.WGS1984_web_Mercator_Auxiliary_Sphere)
             {
-                ipGeoCol = satDisplayModel.Track.GetTrackLine(satDisplayModel.StartTime, spatialRefer1, spatialRefer2, this.mapProjCoorSysm);
+                ipGeoCol = satDisplayModel.Track.GetTrackLine(satDisplayModel.StartTime, geographicReference, webMercatorReference, this.mapProjCoorSysm);
             }
             else
             {
@@ -144,8 +144,8 @@ namespace BackgroundControl.Workflow
             // The track line is a second graphic in the same tracker, so visibility, highlighting
             // and removal reach it through mapTrackLineId just as the satellite is reached through
             // mapSatId.
-            mapTrainLineID = mapSatTracker.Add(ipElement.Geometry, gtSymbol);
-            satDisplayModel.mapTrackLineId = mapTrainLineID;
+            mapTrackLineID = mapSatTracker.Add(ipElement.Geometry, gtSymbol);
+            satDisplayModel.mapTrackLineId = mapTrackLineID;
 
 
         }
@@ -159,17 +159,17 @@ namespace BackgroundControl.Workflow
             {
                 // Position time is start time plus elapsed simulated time, for example StartTime
                 // 08:00 and TimeSpan 1:30 give the 09:30 position.
-                DateTime satDisplayTimemapSatTracker1 = satDisplayModel.StartTime +
+                DateTime time = satDisplayModel.StartTime +
                     PublicWorkSpace.timeManager.TimeSpan;
                 IPoint ipPoint;
                 if (mapProjCoorSysm == MapProjCoorSysmMode.WGS1984_web_Mercator_Auxiliary_Sphere)
                 {
-                    ipPoint = satDisplayModel.Track.GetPosition(satDisplayTimemapSatTracker1, 
-                        spatialRefer1, spatialRefer2, mapProjCoorSysm);
+                    ipPoint = satDisplayModel.Track.GetPosition(time, 
+                        geographicReference, webMercatorReference, mapProjCoorSysm);
                 }
                 else
                 {
-                    ipPoint = satDisplayModel.Track.GetPosition(satDisplayTimemapSatTracker1, mapProjCoorSysm);
+                    ipPoint = satDisplayModel.Track.GetPosition(time, mapProjCoorSysm);
                 }
                 mapSatTracker.MoveTo(satDisplayModel.mapSatId, ipPoint.X, ipPoint.Y, ipPoint.M);
             }
@@ -196,7 +196,7 @@ namespace BackgroundControl.Workflow
             IGeometryCollection ipGeoCol;
             if (mapProjCoorSysm == MapProjCoorSysmMode.WGS1984_web_Mercator_Auxiliary_Sphere)
             {
-                ipGeoCol = satDisplayModel.Track.GetTrackLine(time, spatialRefer1, spatialRefer2, mapProjCoorSysm);
+                ipGeoCol = satDisplayModel.Track.GetTrackLine(time, geographicReference, webMercatorReference, mapProjCoorSysm);
             }
             else
             {
@@ -225,7 +225,7 @@ namespace BackgroundControl.Workflow
             time = satDisplayModel.StartTime + PublicWorkSpace.timeManager.TimeSpan;
             if (mapProjCoorSysm == MapProjCoorSysmMode.WGS1984_web_Mercator_Auxiliary_Sphere)
             {
-                ipPoint = satDisplayModel.Track.GetPosition(time, spatialRefer1, spatialRefer2, mapProjCoorSysm);
+                ipPoint = satDisplayModel.Track.GetPosition(time, geographicReference, webMercatorReference, mapProjCoorSysm);
             }
             else
             {

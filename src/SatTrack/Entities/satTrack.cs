@@ -74,17 +74,17 @@ namespace BackgroundControl.SatTrack.Entities
             double tt=timeSpan.TotalSeconds-periodCount* orbit.Period.TotalSeconds;
             IPoint point = new PointClass();
             var xyz=orbit.GetPosition(curTime);
-            var dms = xyz.ToGeo();
+            var geo = xyz.ToGeo();
             // Earth rotation rate of 7.292e-05 rad/s, converted to degrees, is added to the
             // longitude. At tt = 3000 s that adds about 12.5 degrees.
-            double x = Globals.Rad2Deg(dms.Longitude)+ Globals.Rad2Deg(7.292e-05)*tt;
-            double y = Math.Abs(Globals.Rad2Deg(dms.Latitude));
+            double x = Globals.Rad2Deg(geo.Longitude)+ Globals.Rad2Deg(7.292e-05)*tt;
+            double y = Math.Abs(Globals.Rad2Deg(geo.Latitude));
             // The altitude is scaled by 1000 and stored in M rather than Z.
-            double z = dms.Altitude*1000;
+            double z = geo.Altitude*1000;
             // Wrapped into [-180, 180) however large the offset has grown.
             x -= 360 * Math.Floor((x + 180) / 360);
             // The latitude's sign is restored from the unshifted latitude.
-            if (dms.Latitude < 0)
+            if (geo.Latitude < 0)
                 y = -y;
 
             point.X = x;
@@ -94,8 +94,8 @@ namespace BackgroundControl.SatTrack.Entities
         }
 
         public IPoint GetPosition(DateTime curTime, 
-            ISpatialReference SR1,
-            ISpatialReference SR2,
+            ISpatialReference geographicReference,
+            ISpatialReference projectedReference,
             MapProjCoorSysmMode mapPCS = MapProjCoorSysmMode.WGS1984_web_Mercator_Auxiliary_Sphere)
         {
             TimeSpan timeSpan = orbit.TPlusEpoch(curTime);
@@ -106,21 +106,21 @@ namespace BackgroundControl.SatTrack.Entities
             double tt = timeSpan.TotalSeconds - periodCount * orbit.Period.TotalSeconds;
             IPoint point = new PointClass();
             var xyz = orbit.GetPosition(curTime);
-            var dms = xyz.ToGeo();
-            double x = Globals.Rad2Deg(dms.Longitude)+ Globals.Rad2Deg(7.292e-05) * tt;
-            double y = Math.Abs(Globals.Rad2Deg(dms.Latitude));
-            double z = dms.Altitude*1000;
+            var geo = xyz.ToGeo();
+            double x = Globals.Rad2Deg(geo.Longitude)+ Globals.Rad2Deg(7.292e-05) * tt;
+            double y = Math.Abs(Globals.Rad2Deg(geo.Latitude));
+            double z = geo.Altitude*1000;
             x -= 360 * Math.Floor((x + 180) / 360);
-            if (dms.Latitude < 0)
+            if (geo.Latitude < 0)
                 y = -y;
 
-            // The point takes SR1's spatial reference before the coordinates are written, so SR2
-            // projects from SR1.
-            point.Project(SR1);
+            // The point takes the geographic reference before the coordinates are written, so the
+            // projected reference projects from it.
+            point.Project(geographicReference);
             point.X = x;
             point.Y = y;
             point.M = z;
-            point.Project(SR2);
+            point.Project(projectedReference);
             return point;
         }
 
@@ -142,12 +142,12 @@ namespace BackgroundControl.SatTrack.Entities
             IPoint point = new PointClass();
             // This orbit call takes minutes since epoch.
             var xyz = orbit.GetPosition(curTime.TotalSeconds/60);
-            var dms = xyz.ToGeo();
-            double x = Globals.Rad2Deg(dms.Longitude) + Globals.Rad2Deg(7.292e-05) * tt;
-            double y = Math.Abs(Globals.Rad2Deg(dms.Latitude));
-            double z = dms.Altitude * 1000;
+            var geo = xyz.ToGeo();
+            double x = Globals.Rad2Deg(geo.Longitude) + Globals.Rad2Deg(7.292e-05) * tt;
+            double y = Math.Abs(Globals.Rad2Deg(geo.Latitude));
+            double z = geo.Altitude * 1000;
             x -= 360 * Math.Floor((x + 180) / 360);
-            if (dms.Latitude < 0)
+            if (geo.Latitude < 0)
                 y = -y;
 
             point.X = x;
@@ -163,8 +163,8 @@ namespace BackgroundControl.SatTrack.Entities
         /// <param name="mapPCS">地图投影系统，默认为WGS1984_web_Mercator_Auxiliary_Sphere</param>
         /// <returns>返回轨道Polyline</returns>
         public IGeometryCollection GetTrackLine(DateTime startTime,
-            ISpatialReference SR1,
-            ISpatialReference SR2,
+            ISpatialReference geographicReference,
+            ISpatialReference projectedReference,
             MapProjCoorSysmMode mapPCS =MapProjCoorSysmMode.WGS1984_web_Mercator_Auxiliary_Sphere)
         {
             // The track is one polyline whose paths are separate runs of points split at longitude
@@ -176,37 +176,31 @@ namespace BackgroundControl.SatTrack.Entities
 
             // The track covers one orbital period, truncated to whole seconds, sampled every 10 s,
             // plus the start point.
-            int timeSpan = (int)(orbit.Period.TotalSeconds);
+            int periodSeconds = (int)orbit.Period.TotalSeconds;
             int generStep = 10;
             DateTime curtime = startTime;
 
-            IPoint p = GetPosition(curtime, SR1, SR2, mapPCS);
+            IPoint p = GetPosition(curtime, geographicReference, projectedReference, mapPCS);
             ptc.AddPoint(p, Missing.Value, Missing.Value);
-            double vel = 0;
-            bool jump = false;
-            for (int i = 0; i < (timeSpan); i+= generStep)
+            double lastX = 0;
+            for (int i = 0; i < periodSeconds; i+= generStep)
             {
 
                 curtime += new TimeSpan(0, 0, generStep);
-                p = GetPosition(curtime, SR1, SR2, mapPCS);
+                p = GetPosition(curtime, geographicReference, projectedReference, mapPCS);
                 // A negative product means the sign of X flipped between samples; a jump of more
                 // than half the map's width (pi times the Web Mercator sphere's radius) means the
                 // flip crossed the 180th meridian. That closes the current path and starts a new
-                // one, so no segment is drawn across the map. The check starts with vel at 0, so
+                // one, so no segment is drawn across the map. The check starts with lastX at 0, so
                 // the first step never splits.
-                if (vel * p.X < 0 && Math.Abs(vel - p.X) > Math.PI * 6378137)
+                if (lastX * p.X < 0 && Math.Abs(lastX - p.X) > Math.PI * 6378137)
                 {
                     gc.AddGeometry(ptc as IGeometry,Missing.Value,Missing.Value);
                     ptc = new PathClass();
-                    jump = true;
                 }
-                // Both branches add the point the same way, so a new path begins with the point
-                // that crossed.
-                if (jump)
-                    ptc.AddPoint(p, Missing.Value, Missing.Value);
-                else
-                    ptc.AddPoint(p, Missing.Value, Missing.Value);
-                vel = p.X;
+                // A new path begins with the point that crossed.
+                ptc.AddPoint(p, Missing.Value, Missing.Value);
+                lastX = p.X;
             }
             // The last open path is always added, even if it holds a single point.
             gc.AddGeometry(ptc as IGeometry, Missing.Value, Missing.Value);
@@ -228,15 +222,14 @@ namespace BackgroundControl.SatTrack.Entities
             IGeometryCollection gc = polyline as IGeometryCollection;
 
 
-            int timeSpan = (int)(orbit.Period.TotalSeconds);
+            int periodSeconds = (int)orbit.Period.TotalSeconds;
             int generStep = 10;
             DateTime curtime = startTime;
 
             IPoint p = GetPosition(curtime,  mapPCS);
             ptc.AddPoint(p, Missing.Value, Missing.Value);
-            double vel = 0;
-            bool jump = false;
-            for (int i = 0; i < (timeSpan); i += generStep)
+            double lastX = 0;
+            for (int i = 0; i < periodSeconds; i += generStep)
             {
 
                 // Each new DateTime sample is passed to GetPosition, which keeps the shared
@@ -244,17 +237,13 @@ namespace BackgroundControl.SatTrack.Entities
                 curtime += new TimeSpan(0, 0, generStep);
                 p = GetPosition(curtime,  mapPCS);
                 // Split only where the flip crosses the 180th meridian, not where it crosses 0.
-                if (vel * p.X < 0 && Math.Abs(vel - p.X) > 180)
+                if (lastX * p.X < 0 && Math.Abs(lastX - p.X) > 180)
                 {
                     gc.AddGeometry(ptc as IGeometry, Missing.Value, Missing.Value);
                     ptc = new PathClass();
-                    jump = true;
                 }
-                if (jump)
-                    ptc.AddPoint(p, Missing.Value, Missing.Value);
-                else
-                    ptc.AddPoint(p, Missing.Value, Missing.Value);
-                vel = p.X;
+                ptc.AddPoint(p, Missing.Value, Missing.Value);
+                lastX = p.X;
             }
             gc.AddGeometry(ptc as IGeometry, Missing.Value, Missing.Value);
 

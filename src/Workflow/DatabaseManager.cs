@@ -68,24 +68,24 @@ namespace BackgroundControl.Workflow
         private string GetWebContent(string url)
         {
             string sLine;
-            WebRequest rssWebRequest = WebRequest.Create(url);
+            WebRequest webRequest = WebRequest.Create(url);
 
             // Disposing the response closes its stream, whether the read succeeds or throws.
-            using (WebResponse rssWebResponse = rssWebRequest.GetResponse())
+            using (WebResponse webResponse = webRequest.GetResponse())
             {
-                Stream rssStream
-                           = rssWebResponse.GetResponseStream();
+                Stream stream
+                           = webResponse.GetResponseStream();
 
-                StreamReader rssStreamReader
-                             = new StreamReader(rssStream, System.Text.Encoding.Default);
-                StringBuilder Content = new StringBuilder();
+                StreamReader reader
+                             = new StreamReader(stream, System.Text.Encoding.Default);
+                StringBuilder content = new StringBuilder();
                 // ReadLine strips line breaks, so the returned content is one string with lines
                 // joined end to end.
-                while ((sLine = rssStreamReader.ReadLine()) != null)
+                while ((sLine = reader.ReadLine()) != null)
                 {
-                    Content.Append(sLine);
+                    content.Append(sLine);
                 }
-                return Content.ToString();
+                return content.ToString();
             }
         }
         /// <summary>
@@ -176,8 +176,7 @@ namespace BackgroundControl.Workflow
         {
             try
             {
-                 DataTable dt = GetDataTable(QuaryCommand);
-                 return dt;
+                 return GetDataTable(QuaryCommand);
             }
             catch (System.Data.DataException e)
             {
@@ -350,13 +349,10 @@ namespace BackgroundControl.Workflow
 
 
                  // The TLE name line is passed as null; only the two element lines are stored.
-                 Tle tle1 = new Tle(null, dt.Rows[0][5].ToString(), dt.Rows[0][6].ToString());
-                 Orbit orbit = new Orbit(tle1);
+                 Tle tle = new Tle(null, dt.Rows[0][5].ToString(), dt.Rows[0][6].ToString());
+                 Orbit orbit = new Orbit(tle);
                  satTrack track = new satTrack(SatID, orbit);
-                 satellite sat = new satellite(info, track);
-
-
-                 return sat;
+                 return new satellite(info, track);
             }
             else
                 throw new Exception("数据库中不存在ID编号为" + SatID + "的卫星资料");
@@ -393,11 +389,10 @@ namespace BackgroundControl.Workflow
             DataTable dt = GetDataTable("Select * From TB_SatInfo Where TB_SatInfo.SatID=?", SatID);
             if (dt.Rows.Count != 0)
             {
-                Tle tle1 = new Tle(null, dt.Rows[0][5].ToString(), //line1
+                Tle tle = new Tle(null, dt.Rows[0][5].ToString(), //line1
                     dt.Rows[0][6].ToString());//line2
 
-                Orbit orbit = new Orbit(tle1);
-                return orbit;
+                return new Orbit(tle);
             }
             else
             {
@@ -429,19 +424,19 @@ namespace BackgroundControl.Workflow
         public void UpdateTleOnline()
         {
 
-            string webtList;
-            string[] tarList;
+            string catalogueIndex;
+            string[] catalogueUrls;
             string tleUrl = constPool.GetSettingValue("Database", "TleUrl");
             //获取目录列表
             try
             {
-                webtList = this.GetWebContent(tleUrl);
+                catalogueIndex = this.GetWebContent(tleUrl);
                 // The dot is escaped, so only names that end in ".txt" match.
-                MatchCollection tList = Regex.Matches(webtList, @"[\w-]+\.txt");
-                tarList = new string[tList.Count];
-                for (int i = 0; i < tarList.Length; i++)
+                MatchCollection fileNames = Regex.Matches(catalogueIndex, @"[\w-]+\.txt");
+                catalogueUrls = new string[fileNames.Count];
+                for (int i = 0; i < catalogueUrls.Length; i++)
                 {
-                    tarList[i] = tleUrl + tList[i].ToString();
+                    catalogueUrls[i] = tleUrl + fileNames[i].ToString();
                 }
             }
 
@@ -452,9 +447,9 @@ namespace BackgroundControl.Workflow
 
             // Each catalogue file is read as three-line records: name, line 1, line 2; a trailing
             // partial record is skipped by the integer division.
-            foreach (string sr in tarList)
+            foreach (string catalogueUrl in catalogueUrls)
             {
-                string[] lines = new WebClient().DownloadString(sr).Split(new[] { "\r\n", "\n" }, StringSplitOptions.RemoveEmptyEntries);
+                string[] lines = new WebClient().DownloadString(catalogueUrl).Split(new[] { "\r\n", "\n" }, StringSplitOptions.RemoveEmptyEntries);
                 for (int i = 0; i < lines.Length / 3; i++)
                 {
                     // The trimmed name line is matched against SatID, so only rows whose ID equals
@@ -469,7 +464,6 @@ namespace BackgroundControl.Workflow
                     }
                 }
             }
-            return;
         }
 
 

@@ -40,8 +40,7 @@ namespace BackgroundControl.LayerMangement
                 // Connects the layer to the service's default map.
                 pMapServerLayer.ServerConnect (pAGSServerObjectName, pMapServer.DefaultMapName);
 
-                ILayer pagsMapLayer = pMapServerLayer as ILayer;
-                return pagsMapLayer;
+                return pMapServerLayer as ILayer;
             }
             catch
             {
@@ -57,8 +56,7 @@ namespace BackgroundControl.LayerMangement
             // not caught here.
             string filePath = Environment.CurrentDirectory + BackgroundControl.Workflow.constPool.GetSettingValue("MapControlInitialization","InitialMap");
             ((IRasterLayer)pRasterLayer).CreateFromFilePath(filePath);
-            ILayer ipLayer = pRasterLayer;
-            return ipLayer;
+            return pRasterLayer;
 
         }
 

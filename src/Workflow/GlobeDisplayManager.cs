@@ -49,16 +49,16 @@ namespace BackgroundControl.Workflow
             }
         }
 
-        private bool isSunVisuable;
+        private bool isSunVisible;
         /// <summary>
         /// 地球光影可见性
         /// </summary>
         public bool IsSunVisible
         {
-            get { return isSunVisuable; }
+            get { return isSunVisible; }
             set 
             {
-                isSunVisuable = value;
+                isSunVisible = value;
                 ge.getSun().setVisibility(value); 
             }
         }
@@ -422,13 +422,13 @@ namespace BackgroundControl.Workflow
         public void DeleteAllSat()
         {
             // Both dictionaries are emptied, so every ID can be added again.
-            foreach (var i in satellites.Values)
+            foreach (var placemark in satellites.Values)
             {
-                ge.getFeatures().removeChild(i);
+                ge.getFeatures().removeChild(placemark);
             }
 
-            foreach (var j in tracks.Values)
-                ge.getFeatures().removeChild(j); 
+            foreach (var track in tracks.Values)
+                ge.getFeatures().removeChild(track); 
             satellites.Clear();
             tracks.Clear();
         }

@@ -24,12 +24,11 @@ namespace BackgroundControl.Workflow
             IAGSServerObjectName pAGSSerObjMapServerName = GetMapServer(hostOrUrl, serviceName, false);
             IName pAGSSerObjNam = pAGSSerObjMapServerName as IName;
             IAGSServerObject pAGSSerObj = pAGSSerObjNam.Open() as IAGSServerObject;
-            IMapServer pMApServer = pAGSSerObj as IMapServer;
+            IMapServer pMapServer = pAGSSerObj as IMapServer;
 
             IMapServerLayer mapServerLayer = new MapServerLayer();
-            mapServerLayer.ServerConnect(pAGSSerObjMapServerName, pMApServer.DefaultMapName);
-            ILayer la = mapServerLayer as ILayer;
-            return la;
+            mapServerLayer.ServerConnect(pAGSSerObjMapServerName, pMapServer.DefaultMapName);
+            return mapServerLayer as ILayer;
         }
 
 
@@ -37,10 +36,9 @@ namespace BackgroundControl.Workflow
         {
             // The InitialMap setting is appended directly to the working directory, so it must
             // begin with a path separator.
-            RasterLayer raLa = new RasterLayer();
-            ((IRasterLayer)raLa).CreateFromFilePath(Environment.CurrentDirectory + constPool.GetSettingValue("MapControlInitialization", "InitialMap"));
-            ILayer su = raLa;
-            return su;
+            RasterLayer rasterLayer = new RasterLayer();
+            ((IRasterLayer)rasterLayer).CreateFromFilePath(Environment.CurrentDirectory + constPool.GetSettingValue("MapControlInitialization", "InitialMap"));
+            return rasterLayer;
         }
         /// <summary>
         /// Returns the first server object whose name matches ignoring case and whose type is

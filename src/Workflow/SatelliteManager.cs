@@ -75,7 +75,7 @@ namespace BackgroundControl.Workflow
             //将显示方案添加到缓存中
             dataCache.SatDisplayModelCollection.Add(sat.Info.SatID, dsm);
             //调用显示方法
-            PublicWorkSpace.mapDisplayManager.AddSat(dsm, out dsm.mapSatId, out dsm.mapTrackLineId); ;
+            PublicWorkSpace.mapDisplayManager.AddSat(dsm, out dsm.mapSatId, out dsm.mapTrackLineId);
         }
 
         /// <summary>

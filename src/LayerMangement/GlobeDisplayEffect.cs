@@ -316,19 +316,8 @@ namespace BackgroundControl.LayerMangement
         {
             IPoint pos = new PointClass();
 
-            double jd = 0.0;        //儒略日(Julian Day)字段, 不需要初始化
             double sjdif = 0.0;     //平太阳和真太阳的时差
             double totdec = 0.0;    //当日的赤纬
-
-            // Months January and February give a = 1 and are counted as months 11 and 12 of the
-            // previous year, so leap days fall at the end of the cycle.
-            double a = Math.Floor((14 - time.Month) / 12.0);
-            double y = time.Year + 4800 - a;
-            double m = time.Month + 12.0 * a - 3;
-            jd = time.Day + Math.Floor((153.0 * m + 2.0) / 5.0) //days
-                + 365.0 * y + Math.Floor(y / 4.0)
-                - Math.Floor(y / 100.0) + Math.Floor(y / 400.0)
-                - 32045;
 
             // Day of the year from 1, as the table counts it; the table ends where it starts, so a
             // leap year's 366th day is read as day 1. The hour adds a fraction of a day.
